@@ -1,0 +1,24 @@
+using UnityEngine;
+
+[RequireComponent(typeof(AudioClip))]
+public class MusicController : MonoBehaviour {
+	
+
+	/// <summary>
+	/// Background loop clips assigned in the inspector.
+	/// </summary>
+	public AudioClip[] _bgloops;
+	
+	
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	}
+	
+	void GetRandomSound () {
+		
+	}
+}
