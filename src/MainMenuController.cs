@@ -221,7 +221,7 @@ public class MainMenuController : MonoBehaviour {
 		// Panels cover 10 levels each, clamped to the last panel. With 23 levels completed this
 		// picks panel 2 at gradient position 0.3.
 		int index = (int)Mathf.Min(Mathf.Floor(numCompleted / 10), pannels.Length - 1);
-		Gradient curr_grad = pannels[index].GetComponent<Gradient>();
+		MultiGradient curr_grad = pannels[index].GetComponent<MultiGradient>();
 		Color32 panel_c = curr_grad.getColorAt((float)(numCompleted - 10 * index)/10);
 		Color32 blocker_c = curr_grad.bottomColor;
 
@@ -250,7 +250,7 @@ public class MainMenuController : MonoBehaviour {
 			_pr.localPosition = pos;
 			if(i >= pannelIndex) {
 				pannels[i].transform.GetChild(0).gameObject.SetActive(true);
-				pannels[i].GetComponent<Gradient>().LockLevel();
+				pannels[i].GetComponent<MultiGradient>().LockLevel();
 			}
 		}
 
@@ -403,7 +403,7 @@ public class MainMenuController : MonoBehaviour {
 
 	void SetStars(int i, MarchMenuButton _mmb) {
 		int index = (int)Mathf.Min(Mathf.Floor(i / 10), pannels.Length - 1);
-		Gradient curr_grad = pannels[index].GetComponent<Gradient>();
+		MultiGradient curr_grad = pannels[index].GetComponent<MultiGradient>();
 		float p = ((float)(i - 10 * index))/10;
 		Color32 c_col = curr_grad.getColorAt((p+.05f));
 		_mmb.SetUpStarColor(c_col);

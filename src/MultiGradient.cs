@@ -76,6 +76,24 @@ public class MultiGradient : BaseVertexEffect {
 		Debug.LogWarning(vertexList.Count);
 	}
 
+	/// <summary>
+	/// The colour at p along _colorPoints, p held to 0..1; for example, with three points 0.75 is
+	/// half way between the second and the third.
+	/// </summary>
+	public Color32 getColorAt(float p) {
+		p = Mathf.Clamp01(p) * (_colorPoints.Length - 1);
+		int i = (int)Mathf.Min(Mathf.Floor(p), _colorPoints.Length - 2);
+		return Color32.Lerp(_colorPoints[i], _colorPoints[i + 1], p - i);
+	}
+
+	/// <summary>
+	/// The locked panel takes lockedColor from bottom to top.
+	/// </summary>
+	public void LockLevel() {
+		topColor = lockedColor;
+		bottomColor = lockedColor;
+	}
+
 
 	
 	
