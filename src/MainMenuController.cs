@@ -295,6 +295,8 @@ public class MainMenuController : MonoBehaviour {
 				}
 			}
 			SetStars(i, _mmb);
+			if(PlayerPrefsX.GetBoolArray("levels_with_gift")[i])
+				_mmb.SetUpGift(c_col);
 		}
 
 		GameObject stayTuned = (GameObject)Instantiate(stayTuned_go) as GameObject;
@@ -606,15 +608,16 @@ public class MainMenuController : MonoBehaviour {
 		// Times outside the 12-hour window are clamped to its edges, so night hours add nothing.
 		if (start.TimeOfDay.Hours < 7) {
 			start = new DateTime(start.Year, start.Month, start.Day, 7, 0, 0);
-		} else if (start.TimeOfDay.Hours > 19) {
+		} else if (start.TimeOfDay.Hours >= 19) {
 			start = new DateTime(start.Year, start.Month, start.Day, 19, 0, 0);
 		}
 		if (end.TimeOfDay.Hours < 7) {
 			end = new DateTime(end.Year, end.Month, end.Day, 7, 0, 0);
-		} else if (end.TimeOfDay.Hours > 19) {
+		} else if (end.TimeOfDay.Hours >= 19) {
 			end = new DateTime(end.Year, end.Month, end.Day, 19, 0, 0);
 		}
 		var diff = (end - start);
+		if (end.TimeOfDay < start.TimeOfDay) diff -= new TimeSpan(12, 0, 0); // a night between adds nothing
 		// Each full week counts as 5 working days of 12 * 60 minutes, and each leftover day as 12
 		// * 60 minutes.
 		int weekends = diff.Days / 7;
