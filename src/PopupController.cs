@@ -150,22 +150,22 @@ public class PopupController : MonoBehaviour {
 		// label as authored.
 		foreach (KeyValuePair<string, string> kvp in _gcontroll.assets) {
 			switch(kvp.Key){
-			case "com.zalrofenvideoA.rewind4":
+			case "com.zalrofen.plockit.rewind4":
 				buyRewind4_txt.text = kvp.Value;
 				break;
-			case "com.zalrofen.rewind12":
+			case "com.zalrofen.plockit.rewind12":
 				buyRewind12_txt.text = kvp.Value;
 				break;
-			case "com.zalrofen.rewind50":
+			case "com.zalrofen.plockit.rewind50":
 				buyRewind50_txt.text = kvp.Value;
 				break;
-			case "com.zalrofen.freeze5":
+			case "com.zalrofen.plockit.freeze5":
 				buyFreeze5_txt.text = kvp.Value;
 				break;
-			case "com.zalrofen.freeze15":
+			case "com.zalrofen.plockit.freeze15":
 				buyFreeze15_txt.text = kvp.Value;
 				break;
-			case "com.zalrofen.freeze50":
+			case "com.zalrofen.plockit.freeze50":
 				buyFreeze50_txt.text = kvp.Value;
 				break;
 			default:
@@ -664,10 +664,10 @@ public void ShowVideoAdd(){
 	private void SetUpNoMoves(){
 		
 		foreach (KeyValuePair<string, string> kvp in _gcontroll.assets) {
-			if(kvp.Key == "com.zalrofen.moves3"){
+			if(kvp.Key == "com.zalrofen.plockit.moves3"){
 				additionalMovesText3.text = kvp.Value;
 			}
-			if(kvp.Key == "com.zalrofen.moves5"){
+			if(kvp.Key == "com.zalrofen.plockit.moves5"){
 				additionalMovesText5.text = kvp.Value;
 			}
 		}
