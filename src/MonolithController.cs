@@ -1418,6 +1418,8 @@ if(target && GameOn && movesLeft>0)
 		bool[] levelsWithGifts = PlayerPrefsX.GetBoolArray("levels_with_gift");
 				levelsWithGifts[currentLevel-1] = false;
 		PlayerPrefsX.SetBoolArray("levels_with_gift",levelsWithGifts);
+		puc.SetUpGift(final, amount);
+		_sc.PlayGiftSound(puc.gameObject);
 	}
 	public void GiveCheatGift()
 	{
