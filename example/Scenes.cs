@@ -161,7 +161,7 @@ public static class Scenes {
 
 		GameObject mono = Obj("monolith", null, typeof(MonolithController));
 		MonolithController mc = mono.GetComponent<MonolithController>();
-		mc.pop_up = window;
+		mc.pop_up = puc.bg;
 		mc.popupPannel = popup;
 		mc.movesLeft = 4 + level;
 		mc.checkLayer = 1 << Block;
@@ -185,6 +185,7 @@ public static class Scenes {
 		mc.ball.transform.localPosition = new Vector3(0.5f, n - 0.5f, 0.5f);
 		mc.ball.GetComponent<BoxCollider>().size = Vector3.one * 0.72f;
 		mc.ball.GetComponent<Ball>().tpy = n - 0.5f;
+		mc.ball.GetComponent<Ball>().initSplat = true;
 		Obj("holetarget", mono.transform).transform.localPosition = new Vector3(0.5f, -0.5f, 0.5f);
 		mc.livesFillImage = Ui("livesFill", fill.transform, typeof(Image)).GetComponent<Image>();
 		mc.currentLevelText = Ui("currentLevel_txt", window.transform, typeof(Text)).GetComponent<Text>();

@@ -1105,11 +1105,11 @@ if(target && GameOn && movesLeft>0)
 					if(angle > max1|| angle < cangle)return 0;
 				sdif = (Mathf.Abs(270-angle)*0.25f/90);
 			}
-			else if ( cangle == 90)
+			else if ( cangle == 270)
 			{
-				max1 =0;
-					if(angle <  max1 ||angle >cangle)return 0;
-				sdif =(Mathf.Abs(0-angle)*0.25f/90);
+				max1 =360;
+					if(angle >  max1 ||angle <cangle)return 0;
+				sdif =(Mathf.Abs(360-angle)*0.25f/90);
 			}
 		}
 		return sdif;

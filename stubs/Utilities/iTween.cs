@@ -66,6 +66,9 @@ public class iTween : MonoBehaviour {
 	static float Num(Hashtable args, string key, float fallback) => args.ContainsKey(key) ? Convert.ToSingle(args[key]) : fallback;
 
 	void Begin() {
+		// As iTween's conflict check: a tween starting ends one of its kind running on the object.
+		foreach (iTween t in gameObject.components.OfType<iTween>().ToArray())
+			if (t != this && t.running && !t.stopped && t.type == type && t.method == method && type != "value") t.Kill();
 		running = true;
 		Transform tr = transform;
 		bool local = args["islocal"] is bool b && b || method != "to" && type == "rotate";
