@@ -1194,7 +1194,7 @@ if(target && GameOn && movesLeft>0)
 				livesFillImage.fillAmount = (livesController.lives+1)*0.2f;
 				popupPannel.transform.localScale = Vector3.one;
 				popupPannel.SetActive(true);
-				iTween.ScaleFrom(pop_up,iTween.Hash("scale", Vector3.zero,"time",1f,"EaseType","EaseOutBounce","OnComplete","TweenLives","OnCompleteTarget",this.gameObject,"OnCompleteParams",false));
+				iTween.ScaleFrom(pop_up,iTween.Hash("scale", Vector3.zero,"time",1f,"EaseType","EaseOutBounce","OnComplete","TweenLives","OnCompleteTarget",this.gameObject,"OnCompleteParams",true));
 				GameOn = false;}
 
 			}
