@@ -71,7 +71,7 @@ public class MultiGradient : BaseVertexEffect {
 		vertexList[2] = vt;
 		
 		vt = vertexList [3];
-		vt.color = Color32.Lerp(Color.green, topColor, (vt.position.y - bottomY) / uiElementHeight);
+		vt.color = Color32.Lerp(bottomColor, topColor, (vt.position.y - bottomY) / uiElementHeight);
 		vertexList[3] = vt;
 		Debug.LogWarning(vertexList.Count);
 	}
