@@ -15,8 +15,8 @@ namespace Soomla.Store {
 	}
 
 	public class VirtualItem {
-		public string Name, Description, ItemId;
-		public VirtualItem(string name, string description, string itemId) { Name = name; Description = description; ItemId = itemId; }
+		public string ItemId;
+		public VirtualItem(string name, string description, string itemId) { ItemId = itemId; }
 	}
 
 	public class PurchasableVirtualItem : VirtualItem {
@@ -29,10 +29,8 @@ namespace Soomla.Store {
 	}
 
 	public class VirtualCurrencyPack : PurchasableVirtualItem {
-		public int CurrencyAmount;
-		public string CurrencyItemId;
 		public VirtualCurrencyPack(string name, string description, string itemId, int currencyAmount, string currencyItemId, PurchaseType purchaseType)
-			: base(name, description, itemId, purchaseType) { CurrencyAmount = currencyAmount; CurrencyItemId = currencyItemId; }
+			: base(name, description, itemId, purchaseType) { }
 	}
 
 	public abstract class VirtualGood : PurchasableVirtualItem {
@@ -40,9 +38,7 @@ namespace Soomla.Store {
 	}
 
 	public class VirtualCategory {
-		public string Name;
-		public List<string> GoodItemIds;
-		public VirtualCategory(string name, List<string> goodItemIds) { Name = name; GoodItemIds = goodItemIds; }
+		public VirtualCategory(string name, List<string> goodItemIds) { }
 	}
 
 	public abstract class PurchaseType { }

@@ -7,18 +7,17 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Impulse }
 
 	public class Rigidbody : Component {
 		public Vector3 velocity;
 		public bool isKinematic, freezeRotation;
-		public float drag, angularDrag, mass = 1;
+		public float drag, angularDrag;
 		/// <summary>Every force added, in order.</summary>
 		public List<Vector3> forces = new List<Vector3>();
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) {
 			forces.Add(force);
-			if (mode == ForceMode.Impulse) velocity += force / mass;
-			if (mode == ForceMode.VelocityChange) velocity += force;
+			if (mode == ForceMode.Impulse) velocity += force;
 		}
 		public void AddExplosionForce(float force, Vector3 position, float radius, float upwardsModifier = 0) =>
 			forces.Add((transform.position - position).normalized * force);

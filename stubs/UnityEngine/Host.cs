@@ -36,7 +36,6 @@ namespace UnityEngine {
 		public static List<string> OpenedUrls = new List<string>();
 		public static List<string> Errors = new List<string>();
 		public static bool QuitRequested;
-		public static int Frames;
 
 		/// <summary>Forgets every object, setting, saved value and input: a fresh start of the player.</summary>
 		public static void Reset() {
@@ -44,7 +43,7 @@ namespace UnityEngine {
 			objects.Clear(); destroyQueue.Clear(); invokes.Clear(); coroutines.Clear();
 			Scenes.Clear(); ExecutionOrder.Clear(); Resources.Clear(); OpenedUrls.Clear(); Errors.Clear(); Debug.lines.Clear();
 			PlayerPrefs.values.Clear();
-			pendingLevel = null; loading = false; QuitRequested = false; Frames = 0;
+			pendingLevel = null; loading = false; QuitRequested = false;
 			Application.loadedLevel = 0;
 			Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0; Time.timeScale = 1;
 			AudioSettings.dspTime = 0;
@@ -69,7 +68,6 @@ namespace UnityEngine {
 
 		/// <summary>One frame of the player loop, dt seconds long.</summary>
 		public static void Frame(float dt = 1 / 60f) {
-			Frames++;
 			Debug.lines.Clear();
 			Time.unscaledDeltaTime = dt;
 			Time.deltaTime = dt * Time.timeScale;
@@ -313,7 +311,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum KeyCode { None = 0, Escape = 27, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
+	public enum KeyCode { Escape = 27, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276 }
 
 	public static class Input {
 		internal static HashSet<int> held = new HashSet<int>(), last = new HashSet<int>();

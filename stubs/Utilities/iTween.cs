@@ -9,7 +9,7 @@ using System.Linq;
 using UnityEngine;
 
 public class iTween : MonoBehaviour {
-	public enum EaseType { linear, easeInQuad, easeOutQuad, easeInOutQuad, easeOutBounce, easeOutElastic }
+	public enum EaseType { linear }
 
 	Hashtable args;
 	string type, method;
