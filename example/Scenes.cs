@@ -66,7 +66,7 @@ public static class Scenes {
 		if (t == typeof(Transform) || t == typeof(RectTransform)) return Ui(name, parent).transform;
 		if (typeof(Component).IsAssignableFrom(t)) return Ui(name, parent, t).GetComponent(t);
 		if (t == typeof(AudioClip)) return new AudioClip(name, 30);
-		if (t == typeof(Sprite) || t == typeof(Material) || t == typeof(Texture2D)) return Activator.CreateInstance(t);
+		if (t == typeof(Sprite)) return new Sprite();
 		return null;
 	}
 

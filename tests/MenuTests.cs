@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
@@ -209,8 +210,13 @@ public class MenuTests : GameTest {
 		Assert.Equal("20:00", w.timer.text);
 		Assert.Equal(0.1f, w._filler.fillAmount);
 		Assert.Equal(Screen.width / 2, w.transform.position.x);
+		Advertisement.result = ShowResult.Failed;
+		Press(w.videoAd_btn);
+		Assert.Equal(new[] { 0 }, Ints("lives"));
+		Advertisement.result = ShowResult.Finished;
 		Press(w.videoAd_btn);
 		Assert.Equal(new[] { 1 }, Ints("lives"));
+		Assert.Equal("1", mc.Lives_Header.transform.GetChild(0).GetComponent<Text>().text);
 		Assert.False(PlayerPrefsX.GetBool("waiting"));
 		Assert.False(mc.buyLivesOverlay.activeSelf);
 	}

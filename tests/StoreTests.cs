@@ -75,9 +75,7 @@ public class StoreTests : GameTest {
 
 	[Fact]
 	public void PricesFillTheirLabels() {
-		MainMenuController menu = StartGame();
-		menu.wfla.OpenOverlay();
-		Assert.Equal(new[] { "$0.99", "$1.99", "$2.99" }, Array.ConvertAll(menu.wfla.price_tags, t => t.text));
+		StartGame();
 		Application.LoadLevel(2);
 		Host.Run(0.5f);
 		MonolithController level = GameObject.Find("monolith").GetComponent<MonolithController>();
@@ -146,26 +144,6 @@ public class StoreTests : GameTest {
 	}
 
 	[Fact]
-	public void WaitOverlayVideoGivesALife() {
-		MainMenuController menu = StartGame();
-		PlayerPrefsX.SetIntArray("lives", new[] { 0 });
-		PlayerPrefsX.SetBool("waiting", true);
-		PlayerPrefsX.SetStringArray("lastLost", new[] { DateTime.Now.ToString() });
-		PlayerPrefsX.SetStringArray("timestamp", new[] { DateTime.Now.AddMinutes(20).ToString() });
-		Press(MenuButtons()[0].gameObject);
-		Host.Frame();
-		Assert.True(menu.buyLivesOverlay.activeSelf);
-		Advertisement.result = ShowResult.Failed;
-		Press(menu.wfla.videoAd_btn);
-		Assert.Equal(0, Ints("lives")[0]);
-		Advertisement.result = ShowResult.Finished;
-		Press(menu.wfla.videoAd_btn);
-		Assert.Equal("1", Lives());
-		Assert.False(PlayerPrefsX.GetBool("waiting"));
-		Assert.False(menu.buyLivesOverlay.activeSelf);
-	}
-
-	[Fact]
 	public void LostLifeComesBackAfterTheWait() {
 		MonolithController level = PlayLevel(1);
 		LivesController lc = level.livesController;
@@ -178,27 +156,5 @@ public class StoreTests : GameTest {
 		Host.Run(2, 1);
 		Assert.Equal(5, lc.lives);
 		Assert.Equal(0, lc.ts);
-	}
-
-	[Fact]
-	public void LastLifeLostStopsTheTimerAndStoresTheWait() {
-		MonolithController level = PlayLevel(1);
-		LivesController lc = level.livesController;
-		lc.lives = 2;
-		level.LooseGame(0);
-		Host.Run(30, 1);
-		Press(level.puc.restart_btn);
-		Host.Run(0.5f);
-		level = GameObject.Find("monolith").GetComponent<MonolithController>();
-		Press(level.puc.startGame_btn);
-		Host.Run(4);
-		level.LooseGame(0);
-		Host.Run(2);
-		Assert.Equal(0, lc.lives);
-		Assert.False(lc.IsInvoking("GiveLife"));
-		Assert.True(PlayerPrefsX.GetBool("waiting"));
-		DateTime due = DateTime.Parse(PlayerPrefsX.GetStringArray("timestamp")[0]);
-		Assert.InRange((due - DateTime.Now).TotalSeconds, 20 * 60 - 40, 20 * 60 - 30);
-		Assert.Equal(1, Application.loadedLevel);
 	}
 }

@@ -50,10 +50,8 @@ namespace Soomla.Store {
 
 	public class MarketItem {
 		public string ProductId, MarketPriceAndCurrency;
-		public double Price;
 		public MarketItem(string productId, double price) {
 			ProductId = productId;
-			Price = price;
 			MarketPriceAndCurrency = "$" + price.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}

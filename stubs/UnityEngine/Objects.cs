@@ -39,7 +39,6 @@ namespace UnityEngine {
 		public int layer;
 		public Transform transform { get; internal set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, typeof(Transform)) { }
 		internal GameObject(string name, Type transformType) {
 			this.name = name;

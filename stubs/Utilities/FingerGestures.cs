@@ -38,7 +38,7 @@ public class FingerGestures : MonoBehaviour {
 			SwipeDirection dir = quarter == 0 ? SwipeDirection.Right : quarter == 1 ? SwipeDirection.Up : quarter == -1 ? SwipeDirection.Down : SwipeDirection.Left;
 			if (swipe && inches >= swipe.MinDistance && (swipe.MaxDistance <= 0 || inches <= swipe.MaxDistance)
 				&& inches / seconds >= swipe.MinVelocity && Math.Abs(angle - quarter * 90) <= swipe.MaxDeviation)
-				Broadcast("OnSwipe", new SwipeGesture { Position = pos, Move = move, Direction = dir });
+				Broadcast("OnSwipe", new SwipeGesture { Direction = dir });
 			Broadcast("OnFingerUp", new FingerUpEvent { Position = pos });
 		}
 	}
@@ -61,7 +61,6 @@ public class DragGesture {
 }
 
 public class SwipeGesture {
-	public Vector2 Position, Move;
 	public FingerGestures.SwipeDirection Direction;
 }
 
