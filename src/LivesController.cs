@@ -5,6 +5,7 @@ using System;
 /// Kept across scenes. lives is the stored count. After a life is lost, GiveLife runs every
 /// second: ts counts the seconds toward the next life (also stored under "addSeconds", which
 /// the waiting timestamp takes off) and a life comes back each timeToWait minutes, up to 5.
+/// While "waiting", the count goes on from the stored timestamp after a level has cancelled it.
 /// </summary>
 public class LivesController : MonoBehaviour {
 	public int timeToWait = 20;
@@ -23,6 +24,16 @@ public class LivesController : MonoBehaviour {
 		return timeToWait;
 	}
 
+	void FixedUpdate () {
+		if (PlayerPrefsX.GetBool("waiting") && lives < 5 && !IsInvoking("GiveLife")) {
+			double left = (DateTime.Parse(PlayerPrefsX.GetStringArray("timestamp")[0]) - DateTime.Now).TotalSeconds;
+			if (left > 0) {
+				ts = GetTimeToWait() * 60 - (int)Math.Ceiling(left);
+				InvokeRepeating("GiveLife", 1, 1);
+			}
+		}
+	}
+
 	public void TakeLife () {
 		lives--;
 		PlayerPrefsX.SetStringArray("lastLost", new string[]{DateTime.Now.ToString()});
@@ -36,6 +47,10 @@ public class LivesController : MonoBehaviour {
 		if (ts >= GetTimeToWait() * 60) {
 			ts = 0;
 			lives++;
+			PlayerPrefsX.SetBool("waiting", false);
+			PlayerPrefsX.SetStringArray("timestamp", new string[0]);
+			GuiControll.Instance.livesLeft = lives;
+			GuiControll.Instance.SetLivesLeft();
 		}
 		if (lives >= 5) {
 			ts = 0;

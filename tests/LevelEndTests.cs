@@ -148,7 +148,7 @@ public class LevelEndTests : GameTest {
 		Host.Run(2);
 		Assert.Equal(left == 0 ? 1 : 2, Application.loadedLevel);
 		Assert.Equal(left == 0, PlayerPrefsX.GetBool("waiting"));
-		if (left == 0) Assert.False(mc.livesController.IsInvoking("GiveLife"));
+		if (left == 0) Assert.InRange(mc.livesController.ts, 60, 62);
 		if (left == 0) Assert.InRange((DateTime.Parse(PlayerPrefsX.GetStringArray("timestamp")[0]) - DateTime.Now).TotalMinutes, 18.9, 19.001);
 	}
 

@@ -14,6 +14,14 @@ public class MenuTests : GameTest {
 		return GameObject.Find("Canvas").GetComponent<MainMenuController>();
 	}
 
+	static MainMenuController WaitWithoutLives(int seconds) {
+		PlayerPrefsX.SetBool("waiting", true);
+		SaveTime("timestamp", DateTime.Now.AddSeconds(seconds));
+		SaveTime("lastLost", DateTime.Now);
+		PlayerPrefsX.SetIntArray("lives", new[] { 0 });
+		return Reload();
+	}
+
 	static void Escape() {
 		Host.Key(KeyCode.Escape, true);
 		Host.Frame();
@@ -192,11 +200,7 @@ public class MenuTests : GameTest {
 	[Fact]
 	public void WaitOverlayOpensWhenPickingWhileWaiting() {
 		StartGame();
-		PlayerPrefsX.SetBool("waiting", true);
-		SaveTime("timestamp", DateTime.Now.AddSeconds(630));
-		SaveTime("lastLost", DateTime.Now);
-		PlayerPrefsX.SetIntArray("lives", new[] { 0 });
-		MainMenuController mc = Reload();
+		MainMenuController mc = WaitWithoutLives(630);
 		WaitForLifeAnimator w = mc.wfla;
 		Assert.True(mc.buyLivesOverlay.activeSelf);
 		Assert.StartsWith("10:2", w.timer.text);
@@ -207,8 +211,8 @@ public class MenuTests : GameTest {
 		Assert.True(w.showOverlay);
 		Assert.True(w.videoAd_btn.activeSelf);
 		Assert.Equal(new[] { "$0.99", "$1.99", "$2.99" }, w.price_tags.Select(t => t.text));
-		Assert.Equal("20:00", w.timer.text);
-		Assert.Equal(0.1f, w._filler.fillAmount);
+		Assert.Equal("10:29", w.timer.text);
+		Assert.Equal(571 / 1200f, w._filler.fillAmount);
 		Assert.Equal(Screen.width / 2, w.transform.position.x);
 		Advertisement.result = ShowResult.Failed;
 		Press(w.videoAd_btn);
@@ -219,6 +223,23 @@ public class MenuTests : GameTest {
 		Assert.Equal("1", mc.Lives_Header.transform.GetChild(0).GetComponent<Text>().text);
 		Assert.False(PlayerPrefsX.GetBool("waiting"));
 		Assert.False(mc.buyLivesOverlay.activeSelf);
+	}
+
+	[Fact]
+	public void LifeComesBackAtTheDueTimeWithTheMenuOpen() {
+		StartGame();
+		MainMenuController mc = WaitWithoutLives(900);
+		Press(MenuButtons()[0].gameObject);
+		Host.Run(1.1f);
+		Assert.Equal("14:59", mc.wfla.timer.text);
+		Assert.Equal(0.25f, mc.wfla._filler.fillAmount, 2);
+		Host.Run(899, 1);
+		Assert.Equal(new[] { 1 }, Ints("lives"));
+		Assert.False(PlayerPrefsX.GetBool("waiting"));
+		Assert.Equal("1", mc.Lives_Header.transform.GetChild(0).GetComponent<Text>().text);
+		Press(MenuButtons()[0].gameObject);
+		Host.Frame();
+		Assert.Equal(2, Application.loadedLevel);
 	}
 
 	[Fact]
