@@ -2,15 +2,18 @@ using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
 /// The scenes that the game's code implies, built the way the engine loads them: 0 holds the
 /// controllers kept across scenes, 1 the menu, 2 and on the levels (level = scene - 1). Each
-/// object carries what the scripts look up; art and prefabs are blank placeholders.
+/// object carries what the scripts look up; art and prefabs are blank placeholders. Each button's
+/// onClick calls the game's public handler, as the editor wires it.
 /// </summary>
 public static class Scenes {
-	public const int Levels = 7, GiftLevel = 2, Block = 8;
+	// One level scene for each of the menu's numOfLevels.
+	public const int Levels = 70, GiftLevel = 2, HazardLevel = 3, Block = 8;
 
 	public static void Register() {
 		// The popup and the wait overlay set themselves up before the scripts that hide them.
@@ -35,6 +38,12 @@ public static class Scenes {
 
 	public static GameObject Ui(string name, Transform parent, params Type[] components) =>
 		Obj(name, parent, components.Prepend(typeof(RectTransform)).ToArray());
+
+	/// <summary>Gives the object a Button, unless it has one, whose onClick calls the handler.</summary>
+	public static GameObject Click(GameObject go, UnityAction call) {
+		(go.GetComponent<Button>() ?? go.AddComponent<Button>()).onClick.AddListener(call);
+		return go;
+	}
 
 	public static GameObject Prefab(string name, params Type[] components) {
 		GameObject go = Host.Prefab(name);
@@ -113,17 +122,38 @@ public static class Scenes {
 		mc.Lives_Header = Ui("Lives_Header", canvas.transform);
 		Ui("lives_txt", mc.Lives_Header.transform, typeof(Text));
 		mc.settings_go = Ui("settings", canvas.transform, typeof(Settings));
-		Fill(mc.settings_go.GetComponent<Settings>());
+		Settings settings = mc.settings_go.GetComponent<Settings>();
+		Fill(settings);
+		Click(Ui("settings_btn", canvas.transform), mc.GoSettings);
+		Click(settings.soundOn_btn.gameObject, settings.ToggleSoundsMenu);
+		Click(settings.musicOn_btn.gameObject, settings.ToggleMusic);
+		Click(settings.notifOn_btn.gameObject, settings.ToggleNotifications);
+		Click(Ui("closeSettings_btn", settings.transform), mc.CloseSettings);
+		Click(Ui("credits_btn", settings.transform), settings.GoCredits);
+		Click(Ui("closeCredits_btn", settings.credits.transform), settings.CloseCredits);
+		Click(Ui("email_btn", settings.transform), settings.EmailUs);
+		Click(Ui("site_btn", settings.transform), settings.OpenPlockit);
+		Click(Ui("studio_btn", settings.credits.transform), settings.OpenPlockIt);
 		mc.buyLivesOverlay = Ui("buyLivesOverlay", canvas.transform, typeof(WaitForLifeAnimator));
 		mc.wfla = mc.buyLivesOverlay.GetComponent<WaitForLifeAnimator>();
 		Transform store = Ui("buttons_container", mc.buyLivesOverlay.transform).transform;
-		mc.wfla._buy_btn = Ui("_buy_btn", store, typeof(Button));
-		mc.wfla._infinite_btn = Ui("_infinite_btn", store, typeof(Button));
-		mc.wfla._donate_btn = Ui("_donate_btn", store, typeof(Button));
+		// One button for each pack that StoreAsset sells; any other hour count buys the month.
+		foreach ((string pack, Action<int> buy, int[] sizes) in new (string, Action<int>, int[])[] {
+			("lives", mc.BuyLives, new[] { 5, 12, 18 }), ("infinite", mc.BuyInfinite, new[] { 1, 24, 48, 30 * 24 }), ("tip", mc.TipJar, new[] { 1, 5, 10 }),
+			("freeze", mc.BuyFreeze, new[] { 5, 15, 50 }), ("rewind", mc.BuyRewind, new[] { 4, 12, 50 }) })
+			foreach (int n in sizes) Click(Ui(pack + n + "_btn", store), () => buy(n));
+		mc.wfla._buy_btn = store.GetChild(0).gameObject;
+		mc.wfla._infinite_btn = store.GetChild(3).gameObject;
+		mc.wfla._donate_btn = store.GetChild(7).gameObject;
 		mc.wfla.videoAd_btn = Ui("videoAd_btn", mc.buyLivesOverlay.transform, typeof(Button));
-		mc.wfla.overlay_btn = Ui("overlay_btn", mc.buyLivesOverlay.transform, typeof(Button));
+		mc.wfla.overlay_btn = Click(Ui("overlay_btn", mc.buyLivesOverlay.transform), () => mc.wfla.CloseOverlay());
 		Fill(mc.wfla, "_scrollRect");
 		Fill(mc, "googleAnalytics");
+		Click(mc._buyLevels_btn, mc.BuyLevels);
+		Click(mc.closeLevelsImg, mc.CloseBuyLevels);
+		Click(Ui("closeCredits_btn", mc.end_credits.transform), mc.CloseEndCredits);
+		Click(mc.fb_btn, mc.OpenFacebook);
+		Click(Ui("site_btn", mc.end_credits.transform), mc.OpenTeltador);
 	}
 
 	static GameObject LevelButton() {
@@ -139,7 +169,10 @@ public static class Scenes {
 		return button;
 	}
 
-	/// <summary>A tower of four rings; the gift level also holds a movable block and the gift.</summary>
+	/// <summary>
+	/// A tower of four rings; the gift level also holds a movable block and the gift, the hazard
+	/// level a hazard tile on the second ring, a quarter turn away from the ball.
+	/// </summary>
 	public static void Level() {
 		int level = Application.loadedLevel - 1, n = 4;
 		GameObject popup = Ui("PopUp", null, typeof(Image), typeof(Button), typeof(PopupController));
@@ -158,6 +191,17 @@ public static class Scenes {
 			typeof(PopupController).GetField(name).SetValue(puc, gift);
 		}
 		Fill(puc, "_fillHeader", "_infiniteImage");
+		foreach (GameObject toMenu in new[] { puc.fw_btn, puc.back_btn, puc.close_btn, popup }) Click(toMenu, puc.CloseGft);
+		Click(puc.first_freeze, puc.CloseFirstFreeze);
+		Click(puc.first_rewind, puc.CloseFirstRewind);
+		Click(Ui("closeFreeze_btn", puc.buyFreeze.transform), puc.CloseBuyPowerup);
+		Click(Ui("closeRewind_btn", puc.buyRewind.transform), puc.CloseBuyPowerup);
+		foreach (GameObject video in new[] { puc.videoAdsFreeze_btn, puc.videoAdsRewind_btn, puc.videoAdsMoves_btn }) Click(video, puc.ShowVideoAdd);
+		puc.closeItButton.onClick.AddListener(puc.CloseMovesPopup);
+		Click(puc.buy3Moves_btn, () => puc.movesBought(3));
+		Click(puc.buy5Moves_btn, () => puc.movesBought(5));
+		foreach (int size in new[] { 5, 15, 50 }) Click(Ui("freeze" + size + "_btn", puc.buyFreezeButtonsContainer), () => puc.FreezeBought(size));
+		foreach (int size in new[] { 4, 12, 50 }) Click(Ui("rewind" + size + "_btn", puc.buyRewindButtonsContainer), () => puc.RewindBought(size));
 
 		GameObject mono = Obj("monolith", null, typeof(MonolithController));
 		MonolithController mc = mono.GetComponent<MonolithController>();
@@ -199,6 +243,12 @@ public static class Scenes {
 			gift.transform.localPosition = new Vector3(1.5f, 0.5f, -0.5f);
 			Obj("giftball", gift.transform, typeof(MeshRenderer));
 		}
+		if (level == HazardLevel) {
+			GameObject spikes = Obj("spikes", mc.nivoji[1], typeof(MeshRenderer), typeof(BoxCollider));
+			spikes.layer = Block;
+			spikes.tag = "StrangerDanger";
+			spikes.transform.localPosition = new Vector3(0.5f, 0.6f, 0.5f);
+		}
 
 		GameObject pivot = Obj("camPivot", null, typeof(Rotator));
 		GameObject cam = Obj("Main Camera", pivot.transform, typeof(Camera), typeof(Kino.AnalogGlitch), typeof(ScreenOverlay),
@@ -214,7 +264,15 @@ public static class Scenes {
 			Ui("count", Ui(name, canvas.transform, typeof(Image), typeof(Button)).transform, typeof(Text));
 		Ui("MovesLeft_text", canvas.transform, typeof(Text));
 		pivot.GetComponent<Rotator>()._rotateImage = Ui("rotateImage", canvas.transform, typeof(Image), typeof(Animator)).GetComponent<Image>();
-		Fill(Ui("SETTINGS", canvas.transform, typeof(Settings)).GetComponent<Settings>());
+		Settings settings = Ui("SETTINGS", canvas.transform, typeof(Settings)).GetComponent<Settings>();
+		Fill(settings);
+		Click(settings.soundOn_btn.gameObject, settings.ToggleSounds);
+		Click(settings.musicOn_btn.gameObject, settings.ToggleMusic);
+		Click(Ui("replay_btn", settings.transform), settings.Replay);
+		Click(Ui("exit_btn", settings.transform), settings.ExitToMainMenu);
+		Click(Ui("closeSettings_btn", settings.transform), settings.CloseSettings);
+		Click(Ui("settings_btn", canvas.transform), mc.GoSettings);
+		Click(Ui("leave_btn", canvas.transform), () => mc.LooseGame(5));
 		Obj("AlphaController", null, typeof(MeshRenderer), typeof(Level1Tripping)).renderer.material.color = new Color(1, 1, 1, 0);
 		puc.startGame_btn.AddComponent<Button>().onClick.AddListener(mc.Shufle);
 		puc.restart_btn.AddComponent<Button>().onClick.AddListener(mc.Replay);

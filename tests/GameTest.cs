@@ -48,5 +48,9 @@ public abstract class GameTest : IDisposable {
 
 	protected static void Press(GameObject button) => button.GetComponent<Button>().onClick.Invoke();
 
+	/// <summary>Presses the button that the scene put under the object by that name, shown or hidden.</summary>
+	protected static void Press(GameObject parent, string name) =>
+		Press(parent.transform.Cast<Transform>().Single(t => t.gameObject.name == name).gameObject);
+
 	protected static int[] Ints(string key) => PlayerPrefsX.GetIntArray(key);
 }

@@ -62,6 +62,10 @@ public class LevelEndTests : GameTest {
 		Assert.True(mc.popupPannel.activeSelf);
 		Assert.Equal(stars, mc.puc.stars.Count(s => s.activeSelf));
 		Assert.Equal(new[] { stars }, Ints("completed_levels"));
+		Press(mc.puc.fw_btn);
+		Host.Run(0.5f);
+		Assert.Equal(1, Application.loadedLevel);
+		Assert.True(MenuButtons()[1].transform.GetChild(0).gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -97,12 +101,10 @@ public class LevelEndTests : GameTest {
 
 	[Fact]
 	public void BallOnAHazardExplodesAndLosesALife() {
-		MonolithController mc = PlayLevel(1);
-		GameObject spikes = Scenes.Obj("spikes", mc.nivoji[1], typeof(BoxCollider));
-		spikes.layer = Scenes.Block;
-		spikes.tag = "StrangerDanger";
-		spikes.transform.position = new Vector3(0.5f, 2.6f, 0.5f);
-		Host.Frame();
+		MonolithController mc = PlayLevel(Scenes.HazardLevel);
+		Vector3 front = Finger.ScreenOf(mc.nivoji[1].position + new Vector3(0, 0.5f, -2));
+		Finger.Drag(front + new Vector3(100, 0, 0), front - new Vector3(240, 0, 0), 17);
+		Host.Run(0.5f);
 		Assert.NotNull(GameObject.Find("BallParticle(Clone)"));
 		Assert.False(mc.ball.renderer.enabled);
 		Assert.Equal("loose", mc.puc._cState);
@@ -160,11 +162,24 @@ public class LevelEndTests : GameTest {
 		Assert.Equal("nomoremoves", mc.puc._cState);
 		Assert.True(mc.puc.buyMoves.activeSelf);
 		Assert.Equal(new[] { 5 }, Ints("lives"));
-		mc.puc.CloseMovesPopup();
+		Press(mc.puc.closeItButton.gameObject);
 		Host.Run(2);
 		Assert.Equal("loose", mc.puc._cState);
 		Assert.Equal(new[] { 4 }, Ints("lives"));
 		Assert.Equal(2, Application.loadedLevel);
+		Press(mc.puc.back_btn);
+		Host.Frame();
+		Assert.Equal(1, Application.loadedLevel);
+	}
+
+	[Fact]
+	public void LeavingTheLevelCostsALifeAndEndsInTheMenu() {
+		MonolithController mc = PlayLevel(1);
+		Press(GameObject.Find("DefaultCanvas/leave_btn"));
+		Assert.False(mc.puc.restart_btn.GetComponent<Button>().interactable);
+		Host.Run(2);
+		Assert.Equal(new[] { 4 }, Ints("lives"));
+		Assert.Equal(1, Application.loadedLevel);
 	}
 
 	[Fact]

@@ -9,13 +9,14 @@ public class LevelViewTests : GameTest {
 	public void LevelSettingsCloseReplayExitAndHideACheatGift() {
 		MonolithController mc = OpenLevel(1);
 		Settings settings = mc.settings_go.GetComponent<Settings>();
-		mc.GoSettings();
-		for (int i = 0; i < 6; i++) settings.ToggleSounds();
+		GameObject open = GameObject.Find("DefaultCanvas/settings_btn"), sound = settings.soundOn_btn.gameObject;
+		Press(open);
+		for (int i = 0; i < 6; i++) Press(sound);
 		Assert.True(PlayerPrefsX.GetBool("SoundsOn"));
 		Assert.False(PlayerPrefsX.GetBool("cheatOn"));
 		Press(mc.puc.startGame_btn);
 		Host.Run(4);
-		mc.GoSettings();
+		Press(open);
 		settings.GoCredits();
 		for (int i = 0; i < 2; i++) {
 			Host.Key(KeyCode.Escape, true);
@@ -25,24 +26,28 @@ public class LevelViewTests : GameTest {
 		}
 		Assert.False(settings.credits.activeSelf);
 		Assert.False(mc.settings_go.activeSelf);
-		mc.GoSettings();
-		settings.ToggleSounds();
+		Press(open);
+		Press(settings.gameObject, "closeSettings_btn");
+		Host.Run(0.3f);
+		Assert.False(mc.settings_go.activeSelf);
+		Press(open);
+		Press(sound);
 		Assert.False(PlayerPrefsX.GetBool("SoundsOn"));
-		for (int i = 0; i < 5; i++) settings.ToggleSounds();
+		for (int i = 0; i < 5; i++) Press(sound);
 		Host.Run(0.3f);
 		Assert.False(mc.settings_go.activeSelf);
 		Assert.True(PlayerPrefsX.GetBool("cheatOn"));
 		Assert.Same(mc.puc.imgur, mc.puc.gift_bg.sprite);
 		Assert.Equal(new[] { 3 }, Ints("freeze"));
 		Assert.Equal(new[] { 3 }, Ints("rewind"));
-		mc.GoSettings();
-		settings.Replay();
+		Press(open);
+		Press(settings.gameObject, "replay_btn");
 		Host.Run(0.1f);
 		Assert.NotSame(mc, GameObject.Find("monolith").GetComponent<MonolithController>());
 		mc = GameObject.Find("monolith").GetComponent<MonolithController>();
-		mc.GoSettings();
+		Press(GameObject.Find("DefaultCanvas/settings_btn"));
 		Time.timeScale = 0;
-		mc.settings_go.GetComponent<Settings>().ExitToMainMenu();
+		Press(mc.settings_go, "exit_btn");
 		Host.Frame();
 		Assert.Equal(1, Application.loadedLevel);
 		Assert.Equal(1, Time.timeScale);

@@ -62,6 +62,11 @@ public class MenuTests : GameTest {
 		mc = Reload();
 		Assert.Empty(MenuButtons()[1].ball_animation.GetComponent<Animator>().triggers);
 		Assert.True(mc.end_credits.activeSelf);
+		Press(mc.fb_btn);
+		Press(mc.end_credits, "site_btn");
+		Press(mc.end_credits, "closeCredits_btn");
+		Assert.False(mc.end_credits.activeSelf);
+		Assert.Equal(new[] { "https://social.example/pages/sample-game", "http://game-site.example" }, Host.OpenedUrls);
 		Assert.Equal(1 - 69 / 70f, mc.GetComponent<ScrollRect>().verticalNormalizedPosition);
 		Assert.False(Reload().end_credits.activeSelf);
 	}
@@ -74,15 +79,18 @@ public class MenuTests : GameTest {
 		Assert.True(mc.buyLevelsOverlay.activeSelf);
 		Assert.False(mc._buyLevels_btn.activeSelf);
 		Assert.False(mc.GetComponent<ScrollRect>().enabled);
-		mc.CloseBuyLevels();
+		Press(mc.closeLevelsImg);
 		Assert.False(mc.buyLevelsOverlay.activeSelf);
 		Assert.True(mc.GetComponent<ScrollRect>().enabled);
 		Press(MenuButtons()[25].gameObject);
 		Assert.True(mc.buyLevelsOverlay.activeSelf);
 		Assert.True(mc._buyLevels_btn.activeSelf);
 		Assert.Equal("<size=70>26</size>\nmore stars needed", mc._unlockLevels.text);
-		mc.BuyLevels();
+		Press(mc._buyLevels_btn);
 		Assert.Equal(new[] { 20 }, Ints("UNLOCKED"));
+		Press(MenuButtons()[10].gameObject);
+		Host.Frame();
+		Assert.Equal(12, Application.loadedLevel);
 	}
 
 	[Theory]
@@ -254,6 +262,9 @@ public class MenuTests : GameTest {
 		Escape();
 		Assert.False(mc.buyLivesOverlay.activeSelf);
 		Press(MenuButtons()[0].gameObject);
+		Press(mc.wfla.overlay_btn);
+		Assert.False(mc.buyLivesOverlay.activeSelf);
+		Press(MenuButtons()[0].gameObject);
 		SaveTime("timestamp", DateTime.Now.AddSeconds(-1));
 		Host.Frame();
 		Assert.False(mc.buyLivesOverlay.activeSelf);
@@ -264,27 +275,37 @@ public class MenuTests : GameTest {
 	public void SettingsPanelTogglesAndClosesOnEscape() {
 		MainMenuController mc = StartGame();
 		SoundControll sc = GameObject.Find("MusicController").GetComponent<SoundControll>();
-		mc.GoSettings();
+		Press(mc.gameObject, "settings_btn");
 		Host.Run(0.6f);
 		Assert.Equal(0, Time.timeScale);
 		Assert.Equal(0, mc.settings_go.transform.localPosition.x);
 		Settings s = mc.settings_go.GetComponent<Settings>();
-		s.ToggleMusic();
+		Press(s.musicOn_btn.gameObject);
+		Assert.False(PlayerPrefsX.GetBool("MusicOn"));
 		Assert.False(sc._as.enabled);
 		Assert.Equal(s.offImage, s.musicOn_btn.sprite);
-		s.ToggleMusic();
+		Press(s.musicOn_btn.gameObject);
 		Assert.True(sc._as.enabled);
-		s.ToggleSoundsMenu();
+		Press(s.soundOn_btn.gameObject);
 		Assert.False(PlayerPrefsX.GetBool("SoundsOn"));
 		Assert.Equal(s.offImage, s.soundOn_btn.sprite);
-		s.ToggleNotifications();
+		Press(s.notifOn_btn.gameObject);
 		Assert.True(PlayerPrefsX.GetBool("NotificationsOnNew"));
 		Assert.Equal(s.onImage, s.notifOn_btn.sprite);
-		s.EmailUs();
-		s.OpenPlockit();
+		Press(s.gameObject, "email_btn");
+		Press(s.gameObject, "site_btn");
+		Press(s.gameObject, "credits_btn");
+		Press(s.credits, "studio_btn");
 		Assert.StartsWith("mailto:info@puzzle-studio.example?subject=FEEDBACK%2FSUGGESTION&body=", Host.OpenedUrls[0]);
-		Assert.Equal("http://puzzle-studio.example", Host.OpenedUrls[1]);
-		s.GoCredits();
+		Assert.Equal(new[] { "http://puzzle-studio.example", "http://puzzle-studio.example" }, Host.OpenedUrls.Skip(1));
+		Press(s.credits, "closeCredits_btn");
+		Assert.False(s.credits.activeSelf);
+		Press(s.gameObject, "closeSettings_btn");
+		Host.Run(0.3f);
+		Assert.False(mc.settings_go.activeSelf);
+		Press(mc.gameObject, "settings_btn");
+		Host.Run(0.6f);
+		Press(s.gameObject, "credits_btn");
 		Escape();
 		Assert.False(s.credits.activeSelf);
 		Assert.True(mc.settings_go.activeSelf);

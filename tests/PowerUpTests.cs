@@ -39,7 +39,7 @@ public class PowerUpTests : GameTest {
 		Press(FreezeBtn);
 		Assert.True(mc.puc.first_freeze.activeInHierarchy);
 		Assert.False(mc.GameOn);
-		mc.puc.CloseFirstFreeze();
+		Press(mc.puc.first_freeze);
 		Host.Run(0.5f);
 		Assert.Equal((0.2f, 0.4f), (Overlay, Camera.main.GetComponent<ColorCorrectionCurves>().saturation));
 		Assert.Equal(lit, FreezeBtn.GetComponent<Image>().color);
@@ -51,6 +51,9 @@ public class PowerUpTests : GameTest {
 		Assert.Equal((0f, 1f), (Overlay, Camera.main.GetComponent<ColorCorrectionCurves>().saturation));
 		Assert.True(mc.puc.buyFreeze.activeInHierarchy && mc.puc.videoAdsFreeze_btn.activeSelf);
 		Assert.NotEqual(lit, CountColor(FreezeBtn));
+		Press(mc.puc.buyFreeze, "closeFreeze_btn");
+		Assert.False(mc.puc.gameObject.activeSelf);
+		Assert.True(mc.GameOn);
 	}
 
 	[Fact]
@@ -74,7 +77,7 @@ public class PowerUpTests : GameTest {
 		Assert.Equal(lit, CountColor(RewindBtn));
 		Press(RewindBtn);
 		Assert.True(mc.puc.first_rewind.activeInHierarchy);
-		mc.puc.CloseFirstRewind();
+		Press(mc.puc.first_rewind);
 		Assert.True(Glitch);
 		Host.Run(1);
 		Assert.Equal(0, mc.nivoji[0].localEulerAngles.y, 1);
@@ -142,6 +145,9 @@ public class PowerUpTests : GameTest {
 		Assert.Contains(mc.puc.GetComponent<AudioSource>().plays, p => p.clip.name == "_giftSound");
 		Assert.Equal((1, 2, 0), (Ints("freeze")[0], Ints("levels_started")[1], Ints("gifts")[0]));
 		Assert.False(PlayerPrefsX.GetBoolArray("levels_with_gift")[1]);
+		Press(mc.puc.gameObject);
+		Host.Frame();
+		Assert.Equal(1, Application.loadedLevel);
 	}
 
 	[Theory]

@@ -20,13 +20,13 @@ public class SoundTests : GameTest {
 		Host.Run(1);
 		Assert.StartsWith("drag_sounds", mc.nivoji[0].GetComponent<AudioSource>().plays.Single().clip.name);
 		Assert.Equal("take_star_sound", GameObject.Find("Stars").GetComponent<AudioSource>().plays.Single().clip.name);
-		mc.GoSettings();
+		Press(GameObject.Find("DefaultCanvas/settings_btn"));
 		Host.Frame();
-		Settings settings = mc.settings_go.GetComponent<Settings>();
-		settings.ToggleMusic();
+		GameObject music = mc.settings_go.GetComponent<Settings>().musicOn_btn.gameObject;
+		Press(music);
 		Assert.Equal(0, Loops());
 		Assert.False(Sc._as.enabled);
-		settings.ToggleMusic();
+		Press(music);
 		Assert.Equal(1, Loops());
 	}
 

@@ -7,6 +7,7 @@ using Xunit;
 
 public class StoreTests : GameTest {
 	static string Lives() => GameObject.Find("Lives_Header/lives_txt").GetComponent<Text>().text;
+	static GameObject Store(MainMenuController menu) => menu.wfla._buy_btn.transform.parent.gameObject;
 
 	[Theory]
 	[InlineData(false)]
@@ -14,11 +15,8 @@ public class StoreTests : GameTest {
 	public void MenuStoreGrantsOnlyAPaidPurchase(bool paid) {
 		MainMenuController menu = StartGame();
 		StoreInventory.PurchasesSucceed = paid;
-		menu.BuyLives(12);
-		menu.BuyFreeze(15);
-		menu.BuyRewind(50);
-		menu.TipJar(5);
-		menu.BuyLevels();
+		foreach (string pack in new[] { "lives12_btn", "freeze15_btn", "rewind50_btn", "tip5_btn" }) Press(Store(menu), pack);
+		Press(menu._buyLevels_btn);
 		Host.Run(0.5f);
 		Assert.Equal(paid ? "17" : "5", Lives());
 		Assert.Equal(paid ? 15 : 0, Ints("freeze")[0]);
@@ -35,7 +33,7 @@ public class StoreTests : GameTest {
 		PlayerPrefsX.SetIntArray("lives", new[] { 2 });
 		PlayerPrefsX.SetBool("waiting", true);
 		StoreInventory.PurchasesSucceed = true;
-		menu.BuyInfinite(1);
+		Press(menu.wfla._infinite_btn);
 		Assert.Equal(150, Ints("waitInfinite")[0]);
 		Assert.True(menu.limitless_icon.activeSelf);
 		Assert.False(menu.Lives_Header.activeSelf);
@@ -50,7 +48,7 @@ public class StoreTests : GameTest {
 	public void TipSetsTheSkinTheBallLoads(int tip, string skin) {
 		MainMenuController menu = StartGame();
 		StoreInventory.PurchasesSucceed = true;
-		menu.TipJar(tip);
+		Press(Store(menu), "tip" + tip + "_btn");
 		Application.LoadLevel(2);
 		Host.Run(0.5f);
 		MonolithController level = GameObject.Find("monolith").GetComponent<MonolithController>();
@@ -94,15 +92,15 @@ public class StoreTests : GameTest {
 		level.movesLeft = 0;
 		level.LooseGame(1);
 		Host.Run(3);
-		level.puc.movesBought(5);
+		Press(level.puc.buy5Moves_btn);
 		Assert.Equal(0, level.movesLeft);
 		StoreInventory.PurchasesSucceed = true;
-		level.puc.movesBought(5);
+		Press(level.puc.buy5Moves_btn);
 		Assert.Equal(5, level.movesLeft);
 		Assert.False(level.popupPannel.activeSelf);
 		Assert.True(level.GameOn);
-		level.puc.FreezeBought(15);
-		level.puc.RewindBought(12);
+		Press(level.puc.buyFreezeButtonsContainer.gameObject, "freeze15_btn");
+		Press(level.puc.buyRewindButtonsContainer.gameObject, "rewind12_btn");
 		Assert.Equal(new[] { 15, 12 }, new[] { Ints("freeze")[0], Ints("rewind")[0] });
 	}
 
@@ -125,19 +123,19 @@ public class StoreTests : GameTest {
 		level.LooseGame(1);
 		Host.Run(1);
 		Advertisement.result = ShowResult.Skipped;
-		level.puc.ShowVideoAdd();
+		Press(level.puc.videoAdsMoves_btn);
 		Assert.Equal(0, level.movesLeft);
 		Advertisement.result = ShowResult.Finished;
-		level.puc.ShowVideoAdd();
+		Press(level.puc.videoAdsMoves_btn);
 		Assert.Equal(3, level.movesLeft);
 		PlayerPrefsX.SetBool("RewindInst", true);
 		level.Rewind();
-		level.puc.ShowVideoAdd();
+		Press(level.puc.videoAdsRewind_btn);
 		Assert.Equal(1, Ints("rewind")[0]);
 		Assert.False(level.popupPannel.activeSelf);
 		level.LooseGame(0);
 		Host.Run(1);
-		level.puc.ShowVideoAdd();
+		Press(level.puc.videoAds_btn);
 		Host.Run(2);
 		Assert.Equal(5, Ints("lives")[0]);
 		Assert.Equal(1f, level.livesFillImage.fillAmount, 3);
