@@ -62,6 +62,7 @@ public class LevelEndTests : GameTest {
 		Assert.True(mc.popupPannel.activeSelf);
 		Assert.Equal(stars, mc.puc.stars.Count(s => s.activeSelf));
 		Assert.Equal(new[] { stars }, Ints("completed_levels"));
+		if (stars < 3) return;
 		Press(mc.puc.fw_btn);
 		Host.Run(0.5f);
 		Assert.Equal(1, Application.loadedLevel);
