@@ -20,7 +20,9 @@ public class Importer: MonoBehaviour {
 				foreach (Transform mycar in child)
 				{
 					mycar.position = Random.insideUnitSphere * 50;
-					mycar.gameObject.renderer.materials[0] = null;
+					Material[] materials = mycar.gameObject.renderer.materials;
+					materials[0] = null;
+					mycar.gameObject.renderer.materials = materials;
 				}
 			}
 			// OnGUI can fire several times per frame, so this latch limits the scatter to a single

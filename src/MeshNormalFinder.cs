@@ -8,9 +8,7 @@ public class MeshNormalFinder : MonoBehaviour {
 
 	void Awake()
 	{
-		// NameToLayer returns a layer index, not a bit mask, so this value is used as the mask as
-		// it stands.
-		maskCheck = LayerMask.NameToLayer("block");
+		maskCheck = LayerMask.GetMask("Block");
 	}
 
 	void OnDrawGizmos()

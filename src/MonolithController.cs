@@ -951,6 +951,7 @@ public void RoundBallPoss()
 	Vector3 destinationPosition = ball.transform.localPosition;
 	destinationPosition.x = roundToPointFive (destinationPosition.x);
 	destinationPosition.z = roundToPointFive (destinationPosition.z);
+	ball.transform.localPosition = destinationPosition;
 }
 		/// <summary>
 		/// On release the ring is rotated back by its offset from the nearest multiple of 90. The
@@ -1245,11 +1246,12 @@ if(target && GameOn && movesLeft>0)
 				}
 		}
 		/// <summary>
-		/// Quitting after using at least one move without winning costs a life.
+		/// Quitting after using at least one move without winning costs a life, unless losing the
+		/// level has already taken it.
 		/// </summary>
 		void OnApplicationQuit()
 		{
-			if(movesLeft <movesinit && !won)
+			if(movesLeft <movesinit && !won && puc._cState != "loose")
 			{
 				livesController.TakeLife();
 				waitForNextLife();

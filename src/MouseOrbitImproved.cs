@@ -64,10 +64,10 @@ public class MouseOrbitImproved : MonoBehaviour {
 			
 			
 			RaycastHit hit2;
-			// If geometry lies between target and camera, the hit distance is subtracted to pull
-			// the camera in front of it.
+			// If geometry lies between target and camera, the camera is pulled in to the hit
+			// distance, in front of it.
 			if (Physics.Linecast (target.position, transform.position, out hit2)) {
-				distance -=hit2.distance;
+				distance =hit2.distance;
 			}
 			Vector3 negDistance = new Vector3(0.0f, 0.0f, -distance);
 			Vector3 position = rotation * negDistance + target.position;

@@ -73,6 +73,12 @@ public class MultiGradient : BaseVertexEffect {
 		vt = vertexList [3];
 		vt.color = Color32.Lerp(bottomColor, topColor, (vt.position.y - bottomY) / uiElementHeight);
 		vertexList[3] = vt;
+		
+		for (i = 4; i < count; i++) {
+			vt = vertexList [i];
+			vt.color = Color32.Lerp(bottomColor, topColor, (vt.position.y - bottomY) / uiElementHeight);
+			vertexList[i] = vt;
+		}
 		Debug.LogWarning(vertexList.Count);
 	}
 

@@ -197,7 +197,7 @@ public void ShowVideoAdd(){
 			iTween.Stop(child.gameObject);
 			child.transform.localScale = Vector3.one;
 			GameObject childObj = child.gameObject; 
-			iTween.ScaleFrom(childObj, iTween.Hash("scale", Vector3.zero, "time ", 0.1f, "delay", delay));
+			iTween.ScaleFrom(childObj, iTween.Hash("scale", Vector3.zero, "time", 0.1f, "delay", delay));
 			delay += 0.1f;
 		}
 		

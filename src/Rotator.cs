@@ -131,10 +131,12 @@ public class Rotator : MonoBehaviour {
                             lastPosY = Mathf.Clamp(Input.mousePosition.y, 0, screenHeight) - screenHeight / 2.0f;
                         }
                     // The mask was inverted in Start, so a hit here means the press landed on an
-                    // object the mask selects, which starts a vertical drag instead of a rotation.
+                    // object the mask selects, which stops the rotation and, on a tower tall enough,
+                    // starts a vertical drag.
                     if (Physics.Raycast(ray, out hit, 100, (int)ignoreLayer))
                     {
                         draggingY = true;
+                        LOCKVERT = dragY;
                         lastPosX = Mathf.Clamp(Input.mousePosition.x, 0, screenWidth) - screenWidth / 2.0f;
                         lastPosY = Mathf.Clamp(Input.mousePosition.y, 0, screenHeight) - screenHeight / 2.0f;
                     }

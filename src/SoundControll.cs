@@ -34,15 +34,19 @@ public class SoundControll : MonoBehaviour {
 	GameObject looping_source;
 
 	/// <summary>
-	/// Keeps the menu loop silent until StartMenuLoop has checked "MusicOn".
+	/// Keeps the menu loop silent until StartMenuLoop has checked "MusicOn". A later copy
+	/// destroys itself here, before other scripts look it up by name.
 	/// </summary>
 	void Awake () {
+		if (Instance) {
+			DestroyImmediate(gameObject);
+			return;
+		}
 		_as.enabled = false;
 	}
 
 	/// <summary>
-	/// The first instance survives scene loads, and any later copy destroys itself. Because this
-	/// runs in Start, Instance is still unset during Awake.
+	/// The first instance survives scene loads. Instance is still unset during its Awake.
 	/// </summary>
 	void Start(){
 		if (Instance) 

@@ -28,5 +28,8 @@ public class WaitForLife : MonoBehaviour {
 		if (val > 0.1f) {
 			fillImage.fillAmount = val;
 		}
+		if (timeleft <= 0) {
+			CancelInvoke("DecreaseTimeLeft");
+		}
 	}
 }

@@ -23,7 +23,7 @@ public class WaitForLifeAnimator : MonoBehaviour {
 	public GameObject overlay_btn;
 	public GameObject _donate_btn;
 	float waitPeriood;
-	WaitForLifeAnimator Instance;
+	static WaitForLifeAnimator Instance;
 
 	float timeToWait;
 	
@@ -36,8 +36,7 @@ public class WaitForLifeAnimator : MonoBehaviour {
 	GuiControll _gui_controll;
 
 	/// <summary>
-	/// Instance is a per-object field, so it is unset in every new Awake and the destroy branch
-	/// does not run from here.
+	/// The first overlay is kept across scene loads, and a later copy destroys itself.
 	/// </summary>
 	void Awake () {
 		if (Instance) {
@@ -226,7 +225,7 @@ public class WaitForLifeAnimator : MonoBehaviour {
 			                 gameObject, 
 			                 iTween.Hash( 
 			                        	"scale", Vector3.zero,
-										"time ", 0.1f,
+										"time", 0.1f,
 			                        	"delay", delay
 			                            )
 			                 );

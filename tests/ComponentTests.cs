@@ -146,6 +146,8 @@ public class ComponentTests : GameTest {
 		Host.Run(30.1f);
 		Assert.Equal("3:29", w.timeRemaining.text);
 		Assert.Equal(1 - 209 / 240f, w.fillImage.fillAmount);
+		Host.Run(215, 0.5f);
+		Assert.Equal(("0:00", 1f), (w.timeRemaining.text, w.fillImage.fillAmount));
 	}
 
 	[Fact]
@@ -192,9 +194,10 @@ public class ComponentTests : GameTest {
 	public void GradientColoursTheVerticesByHeight() {
 		StartGame();
 		MultiGradient g = Obj("panel", null, typeof(MultiGradient)).GetComponent<MultiGradient>();
-		List<UIVertex> verts = new[] { 0, 10, 5, 0 }.Select(y => new UIVertex { position = new Vector3(0, y, 0) }).ToList();
+		List<UIVertex> verts = new[] { 0, 10, 5, 0, 10, 5 }.Select(y => new UIVertex { position = new Vector3(0, y, 0) }).ToList();
 		g.ModifyVertices(verts);
-		Assert.Equal(new[] { g.bottomColor, g.topColor, new Color32(127, 127, 127, 255), g.bottomColor }, verts.Select(v => v.color));
+		Color32 mid = new Color32(127, 127, 127, 255);
+		Assert.Equal(new[] { g.bottomColor, g.topColor, mid, g.bottomColor, g.topColor, mid }, verts.Select(v => v.color));
 	}
 
 	[Fact]
@@ -218,6 +221,7 @@ public class ComponentTests : GameTest {
 		tracer.SendMessage("OnDrawGizmos");
 		Assert.Equal(new[] { (new Vector3(0, 2, 0), Vector3.up), (Vector3.up, new Vector3(0, 5, 0)) }, Debug.lines);
 		finder.transform.position = new Vector3(0, 2, 0);
+		Obj("crate", null, typeof(BoxCollider)).transform.position = new Vector3(0, 1.2f, 0);
 		Assert.Equal(Vector3.zero, finder.GetUpperNormal());
 	}
 

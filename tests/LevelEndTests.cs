@@ -113,6 +113,8 @@ public class LevelEndTests : GameTest {
 		Assert.Equal(1, mc.livesFillImage.fillAmount, 3);
 		Host.Run(1.5f);
 		Assert.Equal(0.8f, mc.livesFillImage.fillAmount, 3);
+		Application.Quit();
+		Assert.Equal(new[] { 4 }, Ints("lives"));
 	}
 
 	[Theory]

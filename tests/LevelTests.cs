@@ -62,9 +62,12 @@ public class LevelTests : GameTest {
 	public void DraggingARingTurnsItAQuarterAndSpendsAMove() {
 		MonolithController mc = PlayLevel(1);
 		Vector3 front = Front(mc);
+		mc.ball.transform.localPosition += new Vector3(0.2f, 0, -0.15f);
 		Finger.Drag(front + new Vector3(160, 0, 0), front - new Vector3(180, 0, 0), 17);
 		Host.Run(2);
 		Assert.Equal(90, mc.nivoji[0].localEulerAngles.y, 3);
+		Assert.Equal(0.5f, mc.ball.transform.localPosition.x, 3);
+		Assert.Equal(-0.5f, mc.ball.transform.localPosition.z, 3);
 		Assert.Equal(4, mc.movesLeft);
 		Assert.Equal("4", mc.movesLeftText.text);
 		Assert.Equal(4, GameObject.Find("DefaultCanvas/header/Stars").transform.childCount);

@@ -103,7 +103,7 @@ public class LevelViewTests : GameTest {
 		wall.position = focus.position + turn * new Vector3(0, 0, -1);
 		wall.rotation = turn;
 		Host.Frame();
-		Assert.Equal(3.5f, orbit.distance, 3);
+		Assert.Equal(0.5f, orbit.distance, 3);
 		Host.Pointer(new Vector3(20, 1100, 0), false);
 		float before = spin.transform.eulerAngles.y;
 		Host.Run(1);
@@ -113,5 +113,12 @@ public class LevelViewTests : GameTest {
 		Scenes.Obj("pivot", null, typeof(Rotator)).GetComponent<Rotator>()._rotateImage = GameObject.Find("rotateImage").GetComponent<Image>();
 		Host.Frame();
 		Assert.Equal(28, Camera.main.fieldOfView);
+		mc.targetRotations = new float[10];
+		Vector3 tower = Finger.ScreenOf(new Vector3(0, 2, -2));
+		Host.Pointer(tower, true);
+		Host.Frame();
+		Host.Pointer(tower - new Vector3(0, 200, 0), true);
+		Host.Frame();
+		Assert.Equal(13, Camera.main.transform.position.y, 3);
 	}
 }

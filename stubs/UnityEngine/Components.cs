@@ -125,7 +125,7 @@ namespace UnityEngine {
 		public bool enabled = true, castShadows = true;
 		public Material sharedMaterial;
 		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
-		public Material[] materials => new[] { sharedMaterial };
+		public Material[] materials { get { return new[] { sharedMaterial }; } set { sharedMaterial = value[0]; } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer {
