@@ -526,8 +526,8 @@ public class MainMenuController : MonoBehaviour {
 		buyLivesOverlay.SetActive(false);
 	}
 
-	void FixedUpdate() {
-		// The unlimited-lives countdown is refreshed every fixed step.
+	void Update() {
+		// The unlimited-lives countdown is refreshed every frame.
 		if(PlayerPrefsX.GetStringArray("timestampinfinite").Length > 0 && CheckInfinite()) {
 			DateTime firstDate = DateTime.Parse(PlayerPrefsX.GetStringArray("timestampinfinite")[0]);
 			int timeInfinite = PlayerPrefsX.GetIntArray("waitInfinite")[0];

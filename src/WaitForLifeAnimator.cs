@@ -131,7 +131,7 @@ public class WaitForLifeAnimator : MonoBehaviour {
 	/// Two independent timers: the stored "waiting" deadline and, while the overlay is open, the
 	/// LivesController countdown.
 	/// </summary>
-	void FixedUpdate () {
+	void Update () {
 
 		// WAITING TIME COUNTDOWN
 		if (PlayerPrefsX.GetBool("waiting")) {
