@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using System.Globalization;
 using UnityEngine.UI;
 
 public class MainMenuController : MonoBehaviour {
@@ -99,8 +98,6 @@ public class MainMenuController : MonoBehaviour {
 		}
 
 		screenRect =  new Rect(0f, 0f, Screen.width, Screen.height);
-		
-		TimeSpan tets = DateTime.Now -(DateTime.Parse("05/29/2015 14:08:21", CultureInfo.InvariantCulture));
 		
 		int unlocked = PlayerPrefsX.GetIntArray("UNLOCKED")[0];
 
@@ -390,7 +387,6 @@ public class MainMenuController : MonoBehaviour {
 			closeLevelsImg.SetActive(true);
 		}
 
-		bool firstTime = false;
 		// The end credits show automatically only once, and the SHOWED_CRED flag keeps them from
 		// showing again.
 		if(_gcontroll.lastCompleted == numOfLevels - 1 && !PlayerPrefsX.GetBool("SHOWED_CRED")) {

@@ -876,7 +876,6 @@ waitInfinite = PlayerPrefsX.GetIntArray("waitInfinite")[0];
 									// This is the angle before the move. Fin compares the snapped
 									// result with it to decide whether a move was actually made.
 									startAngle = target.transform.localEulerAngles.y; 
-										Quaternion asd = target.transform.localRotation;
 
 										Nivo n = target.gameObject.GetComponent<Nivo>();
 										if(n.ignoreMouse)
@@ -908,7 +907,6 @@ waitInfinite = PlayerPrefsX.GetIntArray("waitInfinite")[0];
 				{
 				rotation = target.transform.localEulerAngles;;
 					screenWidth = Screen.width;
-					RaycastHit hit;
 					float x = gesture.Position.x-screenWidth/2;
 					float y = gesture.Position.y;
 					float xDiff = -gesture.DeltaMove.x;
@@ -1050,7 +1048,6 @@ if(target && GameOn && movesLeft>0)
 		float GetAngleDifference(string dir,float cangle,float angle)
 		{
 
-		int mod = 0;
 		// The start angle is rounded because the checks below compare it for exact equality with
 		// 0, 90, 180 and 270. Any other start angle yields 0.
 		cangle= Mathf.Round (cangle);
