@@ -296,7 +296,7 @@ public class MainMenuController : MonoBehaviour {
 				_mmb.SetUpGift(c_col);
 		}
 
-		GameObject stayTuned = (GameObject)Instantiate(stayTuned_go) as GameObject;
+		GameObject stayTuned = Instantiate(stayTuned_go) as GameObject;
 		stayTuned.transform.GetChild(0).GetChild(0).GetComponent<Text>().text = "Stay tuned for more ...";
 		// The closing block becomes a credits button only once every level has been completed.
 		if(PlayerPrefsX.GetIntArray("completed_levels").Length >= numOfLevels) {
@@ -314,7 +314,7 @@ public class MainMenuController : MonoBehaviour {
 		posC.y = blocksOffsetY*1.6f - (numOfLevels)*blockYSpaceing + 50;
 		stayTuned.GetComponent<RectTransform>().localPosition = posC;
 		
-		GameObject etc = (GameObject)Instantiate(etc_go) as GameObject;	
+		GameObject etc = Instantiate(etc_go) as GameObject;	
 		etc.transform.SetParent(blockLevelParent.transform, false);
 		etc.transform.localScale = Vector3.one;
 		Vector3 posD = initBlockPos; /// ONLY IF STARTING FROM TOP

@@ -69,7 +69,7 @@ public class MenuBlock : MonoBehaviour {
 		unlockLevels_btn.SetActive(false);
 		ball_animation.SetActive(false);
 		CurrLevelIndic_txt.SetActive(false);
-		Button btnI =_levelTitle.transform.parent.gameObject.GetComponent<Button>() as Button;
+		Button btnI =_levelTitle.transform.parent.gameObject.GetComponent<Button>();
 
 		foreach (GameObject star in stars) {
 			star.SetActive(false);
@@ -241,7 +241,7 @@ public class MenuBlock : MonoBehaviour {
 		}
 
 		//the function assignes it to the slot and loads the sprite and enables the image
-		Image _giftImgComponent = _images[rand].GetComponent<Image>() as Image;
+		Image _giftImgComponent = _images[rand].GetComponent<Image>();
 		_giftImgComponent.sprite = _giftImage;
 		_giftImgComponent.enabled = true;
 
